@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Moves the tagged player onto this object on scene entry, but only when GameManager has a
+/// teleport pending.
+/// </summary>
+public class TPScene2 : MonoBehaviour
+{
+    GameObject player;
+    KinematicCharacterController.Examples.ExampleCharacterController ECC;
+    Vector3 thisPosition;
+    private void Awake()
+    {
+        // Expects exactly one object tagged Player; with none, the next line throws.
+        player = GameObject.FindGameObjectWithTag("Player");
+        ECC = player.GetComponent<KinematicCharacterController.Examples.ExampleCharacterController>();
+        TP();
+    }
+    public void TP()
+    {
+        if (GameManager.Instance.GetTP())
+        {
+            thisPosition = transform.position;
+            ECC.TeleportToPosition(thisPosition); 
+            // Clears the pending flag so that later loads of this scene do not teleport again.
+            GameManager.Instance.NOTP();
+            return;
+        }
+        else
+        {
+            return;
+        }
+    }
+}
