@@ -65,7 +65,7 @@ public class AttackTestDamg : MonoBehaviour
     /// <returns></returns>
     private float GetCurrentDamage()
     {
-        return 5f;
+        return linkedEnemy.CurrentComboDamage;
     }
 
     //设置冻结方法

@@ -184,6 +184,7 @@ public class EnemySpawnSystem : MonoBehaviour
             if (SpawnEnemy(enemyInfo.prefab))
             {
                 spawnedCount++;
+                yield return new WaitForSeconds(config.spawnInterval.GetRandom());
             }
             else
             {

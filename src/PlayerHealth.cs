@@ -209,6 +209,7 @@ public class PlayerHealth : MonoBehaviour
         {
             ModifyHealth(-damage);
             _animator.SetTrigger("IsHit");
+            StartCoroutine(InvincibilityCoroutine());
         }
 
         // Checked even while invincible, so a hit at zero health still starts dying; repeated hits

@@ -1,4 +1,3 @@
-using Inventory.Model;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
