@@ -61,7 +61,10 @@ public static class Commands
                     GameObject a = Find(words[1], 0);
                     GameObject b = Find(words[2], 0);
                     if (a == null || b == null) return true;
-                    EngineLoop.Touch(a, b);
+                    if (!EngineLoop.Touch(a, b))
+                    {
+                        Console.WriteLine("no contact: a collider is missing, off, or ignored");
+                    }
                     break;
                 case "send":
                     GameObject receiver = Find(words[1], 0);

@@ -31,7 +31,7 @@ public static class Program
         if (!EngineLoop.QuitRequested)
         {
             Application.Quit();
+            EngineLoop.Frame();
         }
-        EngineLoop.Frame();
     }
 }

@@ -12,7 +12,7 @@ public enum StatesType
 }
 
 /// <summary>
-/// One rolled weapon bonus; it counts only once the item's level reaches unlockLevel.
+/// One rolled weapon bonus; the character screen lists it once the item's level reaches unlockLevel.
 /// </summary>
 [System.Serializable]
 public class WeaponStates

@@ -227,6 +227,7 @@ namespace UnityEngine
             ProcessDestroyQueue();
             s_ActiveScene = index;
             SceneManager.RaiseLoaded(new Scene { buildIndex = index });
+            ProcessDestroyQueue();
         }
 
         static void Quit()
@@ -326,7 +327,6 @@ namespace UnityEngine
         public static float time => (float)s_Time;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => (float)s_Realtime;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
