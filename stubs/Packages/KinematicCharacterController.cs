@@ -64,7 +64,8 @@ namespace KinematicCharacterController.Examples
 
         void Awake()
         {
-            Instance = this;
+            // A duplicate made by a reloaded scene leaves the kept player in place.
+            if (Instance == null) Instance = this;
             _character = GetComponent<ExampleCharacterController>();
         }
 

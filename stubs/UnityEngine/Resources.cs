@@ -116,7 +116,8 @@ namespace UnityEngine
                     {
                         string[] words = part.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         Type type = ComponentType(words[0]);
-                        Component comp = go.GetComponent(type) is Transform t && type == typeof(Transform) ? t : go.AddComponent(type);
+                        // A component already there (the Transform, or one added through RequireComponent) is reused.
+                        Component comp = go.m_Components.FirstOrDefault(c => c.GetType() == type) ?? go.AddComponent(type);
                         fields.Add((comp, words.Skip(1).ToArray()));
                     }
                 }
