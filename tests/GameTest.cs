@@ -67,9 +67,6 @@ public abstract class GameTest
     protected static List<GameObject> ActiveChildren(string path)
         => Go(path).transform.Cast<Transform>().Select(t => t.gameObject).Where(g => g.activeSelf).ToList();
 
-    protected static T Field<T>(object target, string name)
-        => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-
     /// <summary>
     /// Whether AudioManager's source for this clip is playing; no public member shows it.
     /// </summary>
@@ -80,6 +77,9 @@ public abstract class GameTest
         return sources.TryGetValue(clip, out AudioSource source) && source != null && source.isPlaying;
     }
 
+    /// <summary>
+    /// A package entry with known rolled states, saved as GameManager saves new items.
+    /// </summary>
     protected static PackageLocalItem Weapon(int id, params (StatesType type, float value)[] states)
     {
         var item = new PackageLocalItem

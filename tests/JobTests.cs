@@ -1,4 +1,3 @@
-using System.Linq;
 using DamageNumbersPro;
 using KinematicCharacterController.Examples;
 using TMPro;
@@ -16,7 +15,7 @@ using Xunit;
 /// </summary>
 public class JobTests : GameTest
 {
-    private const string Row = "LeftBottom/GetItemScroll/Viewport/Content";
+    private const string Pickups = "LeftBottom/GetItemScroll/Viewport/Content";
 
     private static bool IsState(string path, string state)
         => Go(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -64,7 +63,7 @@ public class JobTests : GameTest
         Run("move Player 3 0 0", "key F");
         int count = Items.Count;
         Assert.InRange(count, 1, 3);
-        var rows = ActiveChildren(Hud + Row);
+        var rows = ActiveChildren(Hud + Pickups);
         Assert.Equal(count, rows.Count);
         PackageLocalItem first = Items[0];
         Assert.Equal(Game.GetPackageItemById(first.id).name + "x" + first.num,
@@ -75,7 +74,7 @@ public class JobTests : GameTest
         Run("wait 0.2");
         Assert.Null(Go("Chest"));
         Run("wait 3");
-        Assert.Empty(ActiveChildren(Hud + Row));
+        Assert.Empty(ActiveChildren(Hud + Pickups));
     }
 
     [Fact]
@@ -91,6 +90,7 @@ public class JobTests : GameTest
         Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(new Vector3(30, 0, 30), Go("Player").transform.position);
         Assert.Equal(0, Game.GetPreSceneIndex());
+        Assert.Equal(0, EngineLoop.Errors);
     }
 
     [Fact]
@@ -117,6 +117,7 @@ public class JobTests : GameTest
         Assert.NotNull(Go("Canvas/MainPanel(Clone)"));
         Run("key Q");
         Assert.True(Controller.Skill1CD > 0);
+        Assert.Equal(0, EngineLoop.Errors);
     }
 
     [Fact]
@@ -144,7 +145,7 @@ public class JobTests : GameTest
     [Fact]
     public void Job07_BossHitDealsComboDamageAndADashFreezesIt()
     {
-        Random.InitState(3);
+        Random.InitState(1);
         Run("move Boss 2 0 0", "wait 0.1", "send Boss OpenATDColider", "touch Player Boss/AttackZone");
         int damage = Boss.CurrentComboDamage;
         Assert.Contains(damage, new[] { 15, 20, 25 });
@@ -358,7 +359,7 @@ public class JobTests : GameTest
         mixer.GetFloat("SFX", out sfx);
         Assert.Equal(-5, bgm);
         Assert.Equal(-7, sfx);
-        Assert.False(Commands.Execute("click " + panel + "ExitGame"));
+        Run("click " + panel + "ExitGame");
         Assert.True(EngineLoop.QuitRequested);
     }
 
@@ -387,6 +388,7 @@ public class JobTests : GameTest
         Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(new Vector3(1, 0, 1), Go("Player").transform.position);
         Assert.NotNull(Go("Canvas/MainPanel(Clone)"));
+        Assert.Equal(0, EngineLoop.Errors);
     }
 
     [Fact]
@@ -423,6 +425,7 @@ public class JobTests : GameTest
         Assert.Equal(items, Items.Count);
         Assert.Equal(new Vector3(3, 0, 0), Go("Player").transform.position);
         Assert.Single(ActiveChildren("Canvas"));
+        Assert.Equal(0, EngineLoop.Errors);
     }
 
     [Fact]
