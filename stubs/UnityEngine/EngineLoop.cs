@@ -403,11 +403,7 @@ namespace UnityEngine
                 .SelectMany(go => go.m_Components.OfType<Collider>())
                 .Where(c => c.enabled && Vector3.Distance(c.transform.position, position) <= radius).ToArray();
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (ignore) s_Ignored.Add((collider1, collider2));
-            else s_Ignored.Remove((collider1, collider2));
-        }
+        public static void IgnoreCollision(Collider collider1, Collider collider2) => s_Ignored.Add((collider1, collider2));
 
         internal static bool IsIgnored(Collider a, Collider b) => s_Ignored.Contains((a, b)) || s_Ignored.Contains((b, a));
     }
@@ -422,8 +418,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public static class SceneManager

@@ -99,20 +99,18 @@ namespace UnityEngine.Rendering
     public class ClampedFloatParameter
     {
         public float value;
-        public bool overrideState;
 
         public ClampedFloatParameter(float value) => this.value = value;
 
         public void Override(float x)
         {
-            overrideState = true;
             value = x;
         }
     }
 
     public class VolumeProfile : ScriptableObject
     {
-        public List<VolumeComponent> components = new List<VolumeComponent> { new Universal.ColorAdjustments() };
+        readonly List<VolumeComponent> components = new List<VolumeComponent> { new Universal.ColorAdjustments() };
 
         public bool TryGet<T>(out T component) where T : VolumeComponent
         {

@@ -93,12 +93,9 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public Transform transform => m_Transform;
-        public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy =>
             !m_Destroyed && m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy);
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -242,15 +239,12 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.transform;
         public override string name { get => m_GameObject.name; set => m_GameObject.name = value; }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
         public bool CompareTag(string value) => m_GameObject.CompareTag(value);
-        public void SendMessage(string methodName, object value = null) => m_GameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -322,8 +316,6 @@ namespace UnityEngine
             if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(old)] = this;
         }
 
-        public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-
         public Vector3 position
         {
             get => m_Parent == null ? m_LocalPosition : m_Parent.position + m_LocalPosition;
@@ -339,7 +331,7 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Transform root => m_Parent == null ? this : m_Parent.root;
+        internal Transform root => m_Parent == null ? this : m_Parent.root;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

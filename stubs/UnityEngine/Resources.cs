@@ -265,8 +265,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
             => Store.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 
-        public static bool HasKey(string key) => Store.ContainsKey(key);
-
         public static void DeleteAll()
         {
             s_Store = new Dictionary<string, JsonElement>();
