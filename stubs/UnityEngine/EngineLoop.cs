@@ -46,6 +46,7 @@ namespace UnityEngine
             Input.s_Down = new HashSet<KeyCode>(Input.s_Pending);
             Input.s_Pending.Clear();
 
+            // A behaviour made by another's Start starts in the same frame too.
             for (int pass = 0; pass < 3; pass++)
                 foreach (Behaviour b in Behaviours().Where(b => !b.m_Started && b.isActiveAndEnabled))
                 {
