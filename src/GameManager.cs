@@ -31,7 +31,6 @@ public class GameManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
 
         packageTable = Resources.Load<PackageTable>("TableData/PackageTable");
-        PackageLocalData.Instance.LoadPackage();
     }
 
     private void Start()
