@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
 using KinematicCharacterController.Examples;
 
@@ -173,6 +176,23 @@ public static class Commands
         if (go.TryGetComponent(out Slider slider))
         {
             text += " = " + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
+        }
+        if (go.TryGetComponent(out Animator animator) && (animator.stateName != "" || animator.flagsSet.Any()))
+        {
+            text += (" anim " + animator.stateName).TrimEnd() + string.Concat(animator.flagsSet.Select(flag => " +" + flag));
+        }
+        if (go.TryGetComponent(out Renderer renderer))
+        {
+            Vector2 offset = renderer.materials[0].GetTextureOffset("_MainTex");
+            text += string.Format(CultureInfo.InvariantCulture, " offset ({0:0.00}, {1:0.00})", offset.x, offset.y);
+        }
+        if (go.TryGetComponent(out Volume volume) && volume.profile.TryGet(out ColorAdjustments color))
+        {
+            text += " saturation " + color.saturation.value.ToString("0.##", CultureInfo.InvariantCulture);
+        }
+        foreach (AudioSource source in go.GetComponents<AudioSource>().Where(source => source.isPlaying))
+        {
+            text += " playing " + source.clip.name;
         }
         return text;
     }

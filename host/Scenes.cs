@@ -98,8 +98,16 @@ public static class Scenes
             spawnInterval = new FloatRange(1f, 2f),
         };
         wave.enemyTypes.Add(new EnemySpawnInfo { prefab = bossPrefab, weight = 2 });
+        // Once the first wave is gone, the second one goes on spawning one boss at a time.
+        WaveConfig endless = new WaveConfig
+        {
+            waveName = "Wave2",
+            isInfiniteWave = true,
+            maxConcurrent = 1,
+        };
+        endless.enemyTypes.Add(new EnemySpawnInfo { prefab = bossPrefab });
         SetPrivate(system, "spawnStrategy", strategy);
-        SetPrivate(system, "waveConfigs", new List<WaveConfig> { wave });
+        SetPrivate(system, "waveConfigs", new List<WaveConfig> { wave, endless });
         spawner.SetActive(true);
 
         GameObject water = New("Water", new Vector3(0, -0.5f, 20));

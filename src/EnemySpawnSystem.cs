@@ -200,6 +200,10 @@ public class EnemySpawnSystem : MonoBehaviour
         if (!enemyPools.TryGetValue(prefab, out ObjectPool pool))
             return false;
 
+        // A pooled enemy that died was destroyed, yet its OnDisable still queued it: drop it.
+        while (pool.pool.Count > 0 && pool.pool.Peek() == null)
+            pool.pool.Dequeue();
+
         // Dequeue below needs an item, so poolGrowthStep must be at least 1.
         if (pool.pool.Count == 0)
             GrowPool(prefab, pool);

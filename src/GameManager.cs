@@ -36,6 +36,7 @@ public class GameManager : MonoBehaviour
     private void Start()
     {
         UIManager.Instance.OpenPanel(UIConst.MainPanel);
+        AudioManager.PlayAudio(AudioName.山霁浮古今);
     }
 
     #region 表格与背包查询
@@ -139,8 +140,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// 1 to 3 states of a random type, each worth 1 to 10; they unlock at levels 1, 6 and 11, so the
-    /// first one is active on a new level-1 item.
+    /// 1 to 3 states of a random type, each worth 1 to 10, all unlocked at level 1: nothing raises an
+    /// item's level, so a state locked above it would count in the totals without ever being shown.
     /// </summary>
     private List<WeaponStates> RollWeaponStates()
     {
@@ -152,7 +153,7 @@ public class GameManager : MonoBehaviour
             {
                 bonusType = (StatesType)Random.Range(0, 3),
                 value = Random.Range(1, 11),
-                unlockLevel = 1 + i * 5
+                unlockLevel = 1
             });
         }
         return states;

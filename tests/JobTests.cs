@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test for each job of PLAN section 7, played on scene 0 as the host plays it.
+/// One test for each of the game's jobs, played on scene 0 as the host plays it.
 /// </summary>
 public class JobTests : GameTest
 {
@@ -27,6 +27,7 @@ public class JobTests : GameTest
     {
         Assert.Equal(100, SliderValue(Hud + "CenterBottom/HPSlider"));
         Assert.Equal(50, SliderValue(Hud + "CenterBottom/MPSlider"));
+        Assert.True(Playing(AudioName.山霁浮古今));
         PackageLocalItem sword = Game.GetMainItemRandom1(2);
         EquipmentManager.Instance.EquipItem(sword.uid, 10);
         Player.TakeDamage(30);
@@ -265,8 +266,16 @@ public class JobTests : GameTest
         GameObject second = Assert.Single(ActiveChildren("Pool_Boss"));
         Assert.True(first == null);
         second.GetComponent<EnemyHealth>().TakeDamage(100);
-        Run("wait 8");
+        Run("wait 5.2");
         Assert.Empty(ActiveChildren("Pool_Boss"));
+        Run("wait 4");
+        // The second, infinite wave goes on past the ten bosses the pool started with.
+        for (int kill = 3; kill <= 11; kill++)
+        {
+            Assert.Single(ActiveChildren("Pool_Boss")).GetComponent<EnemyHealth>().TakeDamage(100);
+            Run("wait 5.2");
+        }
+        Assert.Single(ActiveChildren("Pool_Boss"));
     }
 
     [Fact]
@@ -332,8 +341,10 @@ public class JobTests : GameTest
             Assert.Null(Go("Canvas/MainPanel(Clone)"));
             if (menu == "Lottery")
             {
+                Random.InitState(0); // a draw of three states
                 Run("click " + panel + "/Draw");
                 Assert.Equal(Game.GetPackageItemById(Assert.Single(Items).id).name, Text(panel + "/Result"));
+                Assert.All(Items[0].states, state => Assert.Equal(Items[0].level, state.unlockLevel));
             }
             Run("click " + panel + (menu == "Setting" ? "/Center/Back" : "/Back"));
             Assert.Equal(1, Time.timeScale);

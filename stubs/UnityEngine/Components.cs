@@ -15,6 +15,9 @@ namespace UnityEngine
         string m_State = "";
 
         public float speed { get; set; } = 1f;
+        /// <summary>Not Unity's: what the host's show prints, the state last played and the triggers and bools set.</summary>
+        public string stateName => m_State;
+        public IEnumerable<string> flagsSet => m_Bools.Where(flag => flag.Value).Select(flag => flag.Key);
 
         public void Play(string stateName) => m_State = stateName;
         public void SetTrigger(string name) => m_Bools[name] = true;

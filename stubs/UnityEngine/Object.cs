@@ -171,6 +171,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault(c => !((Component)(object)c).m_Destroyed);
+        public T[] GetComponents<T>() => m_Components.OfType<T>().Where(c => !((Component)(object)c).m_Destroyed).ToArray();
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_Destroyed);
 
         public bool TryGetComponent<T>(out T component)

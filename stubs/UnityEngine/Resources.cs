@@ -1,6 +1,6 @@
 // Stand-in for Unity's asset side: Resources (from the Resources/ folder beside the program, prefabs in the plain
-// layout format of PLAN.md section 3), the serialized-field copy that Instantiate does, PlayerPrefs (a file beside the
-// program) and JsonUtility. Not Unity: only what the game's scripts call.
+// layout format of the README's "Prefab layout" section), the serialized-field copy that Instantiate does, PlayerPrefs
+// (a file beside the program) and JsonUtility. Not Unity: only what the game's scripts call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
