@@ -13,8 +13,9 @@ public class AttackState : IEnemyState
     public AttackState(EnemyAI context)
     {
         _context = context;
-        // Sub-state created once here; Enter re-enters whichever sub-state was last active.
-        TransitionSubState(AttackSubState.Standoff); // 初始为站桩
+        // Sub-state created once here and entered by Enter, which re-enters whichever sub-state
+        // was last active.
+        _currentSubState = CreateSubState(AttackSubState.Standoff); // 初始为站桩
     }
 
     public void Enter()
@@ -91,7 +92,9 @@ public class AttackState : IEnemyState
     {
         // 计算水平方向
         Vector3 direction = (_context.Player.position - _context.transform.position).normalized;
-        // Zero when boss and player share a position; LookRotation needs a non-zero vector.
+        direction.y = 0;
+        // Zero when the player stands right above or below the boss; LookRotation needs a non-zero
+        // vector.
         if (direction == Vector3.zero) return;  // 防止除以零
 
         // 生成目标旋转

@@ -233,6 +233,8 @@ public class DialoguePanel : BasePanel
 
                     UIManager.Instance.OpenPanel("MainPanel");
                 }
+
+                return;
             }
             else if (cells[0] == "GIVE" && int.Parse(cells[1]) == dialogIndex)
             {
@@ -298,12 +300,13 @@ public class DialoguePanel : BasePanel
     public void OnOptionClick(int _id)
     {
         dialogIndex = _id;
-        ShowDialogRow();
 
         // Destroy is deferred to end of frame, so childCount stays stable during this loop.
         for (int i = 0; i < UIButtonGroup.childCount; i++)
         {
             Destroy(UIButtonGroup.GetChild(i).gameObject);
         }
+        // After the old buttons are marked, so a target that is another choice keeps its own.
+        ShowDialogRow();
     }
 }

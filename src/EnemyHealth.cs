@@ -122,6 +122,8 @@ public class EnemyHealth : Health
             }
 
 
+            // The interrupted attack clip never closes its zone, so the corpse could still hit.
+            ATD.CloseColider();
             _animator.SetTrigger("Dead");
             //切换音乐-boss死亡
             AudioManager.StopAudio(AudioName.夜幕永不终结);

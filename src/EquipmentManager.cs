@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 // 装备管理器
@@ -186,11 +187,12 @@ public class EquipmentManager : MonoBehaviour
     }
     
     /// <summary>
-    /// Saves again on destroy so a scene unload or duplicate removal also writes PlayerPrefs.
+    /// Saves again on destroy so a scene unload also writes PlayerPrefs; a duplicate removing
+    /// itself holds no equipment and saves nothing.
     /// </summary>
     private void OnDestroy()
     {
-        SaveEquippedItems();
+        if (Instance == this) SaveEquippedItems();
     }
 
     // 保存装备数据
@@ -204,7 +206,7 @@ public class EquipmentManager : MonoBehaviour
         foreach (var item in equippedItems)
         {
             // Format "uid|value"; a uid containing '|' or ',' would fail to parse on load.
-            string entry = $"{item.Key}|{item.Value}";
+            string entry = $"{item.Key}|{item.Value.ToString(CultureInfo.InvariantCulture)}";
             equipData.Add(entry);
         }
 
@@ -235,8 +237,8 @@ public class EquipmentManager : MonoBehaviour
                 if (parts.Length == 2)
                 {
                     string uid = parts[0];
-                    // Parsed with the current culture, as written by the interpolation on save.
-                    if (float.TryParse(parts[1], out float bonus))
+                    // Invariant culture on both sides, so a decimal comma never splits an entry.
+                    if (float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float bonus))
                     {
                         // 验证装备是否存在于背包中
                         if (GameManager.Instance.GetPackageLocalItemByUId(uid) != null)

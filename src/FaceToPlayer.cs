@@ -46,7 +46,8 @@ public class FaceToPlayer : IAttackSubState
     private void UpdateTargetRotation()
     {
         Vector3 direction = (_context.Player.position - _context.transform.position).normalized;
-        // Keeps the previous target if boss and player share a position.
+        direction.y = 0; // 只绕竖轴转身
+        // Keeps the previous target if the player stands right above or below the boss.
         if (direction != Vector3.zero)
         {
             _targetRotation = Quaternion.LookRotation(direction);

@@ -4,9 +4,18 @@ public class MiniMap : MonoBehaviour
 {
     private GameObject playerObject;
     private Transform playerPosition;
+    private static MiniMap _instance;
 
     void Awake()
     {
+        // A reloaded scene's copy removes itself, so only the first minimap persists.
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        _instance = this;
+
         // Requires an object tagged PlayerRoot to exist at Awake, or the next line throws.
         playerObject = GameObject.FindGameObjectWithTag("PlayerRoot");
         playerPosition = playerObject.transform;

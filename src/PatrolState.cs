@@ -19,7 +19,8 @@ public class PatrolState : IEnemyState
     public void Update()
     {
         // 是否到达目标点
-        if (_context.Agent.remainingDistance <= _waypointThreshold)
+        // While the path is still being computed, remainingDistance reads 0.
+        if (!_context.Agent.pathPending && _context.Agent.remainingDistance <= _waypointThreshold)
         {
             SetNewWaypoint();
         }

@@ -102,6 +102,7 @@ public class PlayerHealth : MonoBehaviour
     #region 私有字段
     Animator _animator;
     private ExampleCharacterController EKCC;
+    private bool isDead;
     #endregion
 
     #region Unity生命周期
@@ -212,9 +213,8 @@ public class PlayerHealth : MonoBehaviour
             StartCoroutine(InvincibilityCoroutine());
         }
 
-        // Checked even while invincible, so a hit at zero health still starts dying; repeated hits
-        // at zero start the coroutine again each time.
-        if (Health <= 0)
+        // Checked even while invincible, so a hit at zero health still starts dying, but only once.
+        if (Health <= 0 && !isDead)
         {
             StartCoroutine(DieWithDelay());
         }
@@ -303,6 +303,7 @@ public class PlayerHealth : MonoBehaviour
         // The controller is turned off first so the character cannot move during the death
         // animation.
         EKCC.enabled = false;
+        isDead = true;
         _animator.SetTrigger("Die");
         yield return new WaitForSeconds(deathDelay);
 

@@ -109,6 +109,7 @@ public class JobTests : GameTest
         Run("click " + Talk + "RightCenter/ButtonGroup/Option(Clone)");
         Assert.Equal("魔王就在前方，打败它后把它的信物带给我。", Text(Talk + "CenterBottom/Talk/MainText"));
         Run("click " + Talk + "CenterBottom/Talk/Button");
+        Assert.Equal("你带来魔王的信物了吗？", Text(Talk + "CenterBottom/Talk/MainText"));
         Assert.Equal(0, Game.GetItemCount(5));
         Run("key F");
         Assert.Equal("这正是魔王的信物！这把剑送给你。", Text(Talk + "CenterBottom/Talk/MainText"));
@@ -217,8 +218,9 @@ public class JobTests : GameTest
         Run("move Boss 15 0 0", "wait 0.1", "send Player/Sword EnableMeshCollider");
         for (int i = 0; i < 5; i++)
         {
-            Run("touch Player/Sword Boss", "wait 0.3");
+            Run("send Boss OpenATDColider", "touch Player/Sword Boss", "wait 0.3");
         }
+        Assert.False(Go("Boss/AttackZone").GetComponent<Collider>().enabled);
         Assert.Equal(1, Game.GetItemCount(5));
         Assert.InRange(Items.Count, 2, 3);
         Assert.True(Boss.Animator.GetBool("Dead"));
@@ -423,12 +425,15 @@ public class JobTests : GameTest
     [Fact]
     public void Job20_F1ReloadsScene0AndKeepsThePlayer()
     {
+        EquipmentManager.Instance.EquipItem(Weapon(1).uid, 5);
+        Restart();
         GameObject boss = Go("Boss");
         GameManager manager = Game;
         Run("move Player 3 0 0", "key F", "wait 2.1");
         Assert.Null(Go("Chest"));
         int items = Items.Count;
         Run("key F1", "wait 0.1");
+        Assert.Contains("w0", PlayerPrefs.GetString("EquippedItems"));
         Assert.NotNull(Go("Chest"));
         Assert.True(boss == null);
         Assert.NotNull(Go("Boss"));

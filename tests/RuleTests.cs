@@ -47,6 +47,17 @@ public class RuleTests : GameTest
         Assert.NotNull(Go("Canvas/TalkPanel(Clone)"));
     }
 
+    [Fact]
+    public void Dialogue_AnOptionLeadingToAnotherChoiceShowsItsOptions()
+    {
+        Run("move Player -3 0 0", "key F", "wait 0.1");
+        DialoguePanel.Instance.dialogRows = new[] { "&,0,,甲,5", "END,9", "&,5,,乙,9", "&,6,,丙,9" };
+        DialoguePanel.Instance.dialogIndex = 0;
+        Run("key F", "click " + Options + "/Option(Clone)");
+        Assert.Equal(new[] { "乙", "丙" },
+            ActiveChildren(Options).Select(o => o.GetComponentInChildren<TextMeshProUGUI>().text));
+    }
+
     #endregion
 
     #region Equipment

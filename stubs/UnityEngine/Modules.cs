@@ -37,6 +37,8 @@ namespace UnityEngine.AI
         Vector3 m_Destination;
 
         public Vector3 velocity { get; private set; }
+        /// <summary>A straight path is ready as soon as it is set.</summary>
+        public bool pathPending => false;
         public float remainingDistance => m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f;
 
         public bool SetDestination(Vector3 target)
