@@ -62,7 +62,7 @@ public class MainPanel : BasePanel
 
         // On a missing singleton the sliders, event hooks, minimap texture and prompt reset are
         // all skipped.
-        if ((_playerHealth == null || _gameManager == null))
+        if (_playerHealth == null || _gameManager == null)
         {
             Debug.Log("Instance is null");
             return;

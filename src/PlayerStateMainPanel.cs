@@ -44,8 +44,7 @@ public class PlayerStateMainPanel : BasePanel
         // The player's position is stored before the teleport below, so Back can return the player
         // there.
         GameManager.Instance.SetPlayerPosition();
-        Vector3 testVector3 = new Vector3(-1376, 1, 0);
-        _playerController.TeleportToPosition(testVector3);
+        _playerController.TeleportToPosition(new Vector3(-1376, 1, 0));
     }
 
     private void InitPrefab()

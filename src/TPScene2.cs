@@ -8,7 +8,6 @@ public class TPScene2 : MonoBehaviour
 {
     GameObject player;
     KinematicCharacterController.Examples.ExampleCharacterController ECC;
-    Vector3 thisPosition;
     private void Awake()
     {
         // Expects exactly one object tagged Player; with none, the next line throws.
@@ -20,8 +19,7 @@ public class TPScene2 : MonoBehaviour
     {
         if (GameManager.Instance.GetTP())
         {
-            thisPosition = transform.position;
-            ECC.TeleportToPosition(thisPosition); 
+            ECC.TeleportToPosition(transform.position); 
             // Clears the pending flag so that later loads of this scene do not teleport again.
             GameManager.Instance.NOTP();
             return;
