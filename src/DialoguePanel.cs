@@ -33,7 +33,7 @@ public class DialoguePanel : BasePanel
     /// <summary>
     /// Must be set before the panel first becomes active, because Start reads dialogDataFile.
     /// </summary>
-    public void GetNPCDialogData(TextAsset NPCDLG)
+    public void SetNPCDialogData(TextAsset NPCDLG)
     {
         dialogDataFile = NPCDLG;
         

@@ -268,8 +268,8 @@ public class MainPanel : BasePanel
             CloseInteractableUI();
         }
 
-        UpdateSkillCDDisplay();
-        UpdateSkil2CDDisplay();
+        UpdateSkill1CDDisplay();
+        UpdateSkill2CDDisplay();
         UpdateDashCDDisplay();
     }
 
@@ -278,7 +278,7 @@ public class MainPanel : BasePanel
     /// Any value above zero shows as seconds with one decimal, e.g. 1.26 becomes "1.3s"; zero or
     /// below shows "Ready".
     /// </summary>
-    private void UpdateSkillCDDisplay()
+    private void UpdateSkill1CDDisplay()
     {
         if (_playerController != null && UISkill1CDText != null)
         {
@@ -296,7 +296,7 @@ public class MainPanel : BasePanel
         }
     }
 
-    private void UpdateSkil2CDDisplay()
+    private void UpdateSkill2CDDisplay()
     {
         if (_playerController != null && UISkill2CDText != null)
         {

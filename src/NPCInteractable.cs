@@ -19,7 +19,7 @@ public class NPCInteractable : MonoBehaviour, IInteractable
        //打开对话菜单，禁用Player行为
        UIManager.Instance.ClosePanel("MainPanel");
        UIManager.Instance.OpenPanel("TalkPanel");
-       DialoguePanel.Instance.GetNPCDialogData(dialogDataFile);
+       DialoguePanel.Instance.SetNPCDialogData(dialogDataFile);
        Debug.Log(DialoguePanel.Instance.IsPanelActive());
        if (!DialoguePanel.Instance.IsPanelActive())
        {
