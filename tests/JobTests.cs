@@ -23,7 +23,7 @@ public class JobTests : GameTest
     private static ExampleCharacterController Controller => Go("Player").GetComponent<ExampleCharacterController>();
 
     [Fact]
-    public void Job01_StartShowsVitalsAndLoadsTheSavedGame()
+    public void StartShowsVitalsAndLoadsTheSavedGame()
     {
         Assert.Equal(100, SliderValue(Hud + "CenterBottom/HPSlider"));
         Assert.Equal(50, SliderValue(Hud + "CenterBottom/MPSlider"));
@@ -45,7 +45,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_PromptNamesTheNearestInteractableAndFUsesIt()
+    public void PromptNamesTheNearestInteractableAndFUsesIt()
     {
         Run("wait 0.1");
         Assert.Null(Go(Hud + "RightCenter/Interactable"));
@@ -59,7 +59,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_ChestGivesOneToThreeItemsShownForFiveSeconds()
+    public void ChestGivesOneToThreeItemsShownForFiveSeconds()
     {
         Run("move Player 3 0 0", "key F");
         int count = Items.Count;
@@ -79,7 +79,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_DoorButtonOpensTheDoorAndLeadsToScene2()
+    public void DoorButtonOpensTheDoorAndLeadsToScene2()
     {
         Run("move Player 0 0 3", "key F");
         Assert.True(IsState("Door/Button", "TakeDoorButton"));
@@ -95,7 +95,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_DialogueWalksItsRowsWhileDashAndSkillsWait()
+    public void DialogueWalksItsRowsWhileDashAndSkillsWait()
     {
         Game.GetMainItemRandom1(5);
         Run("move Player -3 0 0", "wait 0.1", "key F", "wait 0.1");
@@ -123,7 +123,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job06_BossPatrolsChasesAttacksAndGivesUp()
+    public void BossPatrolsChasesAttacksAndGivesUp()
     {
         NavMeshAgent agent = Boss.Agent;
         Vector3 start = Boss.transform.position;
@@ -145,7 +145,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_BossHitDealsComboDamageAndADashFreezesIt()
+    public void BossHitDealsComboDamageAndADashFreezesIt()
     {
         Random.InitState(1);
         Run("move Boss 2 0 0", "wait 0.1", "send Boss OpenATDColider", "touch Player Boss/AttackZone");
@@ -166,7 +166,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_MagicProjectileHomesInForDamageOrManaOnADash()
+    public void MagicProjectileHomesInForDamageOrManaOnADash()
     {
         Run("move Boss 6 0 0", "wait 0.1");
         Boss.TransitionAttackSubState(AttackSubState.MagicAttack);
@@ -193,7 +193,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_SwordHitDamagesPausesAndShowsANumber()
+    public void SwordHitDamagesPausesAndShowsANumber()
     {
         EnemyHealth boss = Go("Boss").GetComponent<EnemyHealth>();
         Player.UseMana(10);
@@ -213,7 +213,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_BossDeathDropsItemsOnceAndBringsTheMusicBack()
+    public void BossDeathDropsItemsOnceAndBringsTheMusicBack()
     {
         Run("move Boss 15 0 0", "wait 0.1", "send Player/Sword EnableMeshCollider");
         for (int i = 0; i < 5; i++)
@@ -233,7 +233,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_HealthBarFollowsFacesTheCameraAndTracksHp()
+    public void HealthBarFollowsFacesTheCameraAndTracksHp()
     {
         const string bar = "Boss/Canvas/HealthBar";
         Assert.Null(Go(bar + "/Center/Lock"));
@@ -253,7 +253,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_WaveSpawnsPooledBossesOneAtATimeAtSpawnPoints()
+    public void WaveSpawnsPooledBossesOneAtATimeAtSpawnPoints()
     {
         Run("wait 2.8");
         Assert.Empty(ActiveChildren("Pool_Boss"));
@@ -281,7 +281,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_DamageLeavesAShortInvincibilityAndDeathRemovesThePlayer()
+    public void DamageLeavesAShortInvincibilityAndDeathRemovesThePlayer()
     {
         Player.TakeDamage(30);
         Player.TakeDamage(30);
@@ -296,7 +296,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_PackageMenuEquipsAWeaponWithItsBonuses()
+    public void PackageMenuEquipsAWeaponWithItsBonuses()
     {
         Weapon(3, (StatesType.AttackPower, 4), (StatesType.MaxHealth, 30), (StatesType.MaxMana, 5));
         const string row = "Canvas/PackagePanel(Clone)/Content/PackageItem(Clone)";
@@ -313,7 +313,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_HudFollowsVitalsCooldownsAndTheMinimap()
+    public void HudFollowsVitalsCooldownsAndTheMinimap()
     {
         Player.TakeDamage(25);
         Player.UseMana(10);
@@ -333,7 +333,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_MenusPauseAndBackResumesWithTheHud()
+    public void MenusPauseAndBackResumesWithTheHud()
     {
         foreach (string menu in new[] { "Package", "Lottery", "Setting" })
         {
@@ -356,7 +356,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job17_SettingsDriveTheMixerAndExitQuits()
+    public void SettingsDriveTheMixerAndExitQuits()
     {
         const string panel = "Canvas/SettingPanel(Clone)/Center/";
         AudioMixer mixer = Resources.Load<AudioMixer>("Music/AudioMixer");
@@ -377,7 +377,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_CharacterScreenShowsStatsAndWeaponsThenReturns()
+    public void CharacterScreenShowsStatsAndWeaponsThenReturns()
     {
         PackageLocalItem sword = Weapon(2, (StatesType.AttackPower, 3));
         sword.states.Add(new WeaponStates { bonusType = StatesType.MaxHealth, value = 12.5f, unlockLevel = 6 });
@@ -405,7 +405,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_SlowMotionRecoversInAboutASecondAndPauseHoldsTime()
+    public void SlowMotionRecoversInAboutASecondAndPauseHoldsTime()
     {
         TimeManager.Instance.DoSlowMotion();
         Assert.Equal(0.05f, Time.timeScale);
@@ -423,7 +423,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job20_F1ReloadsScene0AndKeepsThePlayer()
+    public void F1ReloadsScene0AndKeepsThePlayer()
     {
         EquipmentManager.Instance.EquipItem(Weapon(1).uid, 5);
         Restart();
@@ -445,7 +445,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job21_DashDesaturatesTheScreenThenRestoresIt()
+    public void DashDesaturatesTheScreenThenRestoresIt()
     {
         Go("VolumeManager").GetComponent<Volume>().profile.TryGet(out ColorAdjustments color);
         Run("key LeftShift");
@@ -455,7 +455,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job22_WaterOffsetIsTimeTimesSpeed()
+    public void WaterOffsetIsTimeTimesSpeed()
     {
         Run("wait 2");
         Vector2 offset = Go("Water").GetComponent<Renderer>().materials[0].GetTextureOffset("_MainTex");
@@ -464,7 +464,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job23_DummyStaysInAttackTest()
+    public void DummyStaysInAttackTest()
     {
         Go("Dummy").GetComponent<Animator>().Play("Idle");
         Run("wait 0.05");
